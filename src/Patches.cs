@@ -35,7 +35,7 @@ namespace ItemBuffTrinkets
             }
             catch (Exception e)
             {
-                Plugin.Log.LogError("Failed to add trinkets: " + e?.ToString());
+                Plugin.Log.LogError("Failed to add trinkets: " + e);
             }
         }
     }
